@@ -1,0 +1,24 @@
+using System;
+
+namespace Examples
+{
+    /// <summary>
+    /// One subcommand a part: for a task it does the broker's part, for a library one short run
+    /// of its job.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string command = args.Length > 0 ? args[0] : "";
+            switch (command)
+            {
+                case "events":
+                    return EventsExample.Run();
+                default:
+                    Console.Error.WriteLine("usage: examples events");
+                    return 2;
+            }
+        }
+    }
+}
