@@ -15,8 +15,10 @@ namespace Examples
             {
                 case "events":
                     return EventsExample.Run();
+                case "collection" when args.Length == 2:
+                    return CollectionExample.Run(args[1]);
                 default:
-                    Console.Error.WriteLine("usage: examples events");
+                    Console.Error.WriteLine("usage: examples events | collection FILE");
                     return 2;
             }
         }

@@ -24,12 +24,12 @@ namespace XboxMusic.Data
         private int lastReadPosition;
         private event EventHandler<DataSourceChangedEventArgs> queryChanged;
         
-        protected QueryDataSource(ThreadingService threadingService, MediaAvailability availability, TSort sort, bool grouped)
+        protected QueryDataSource(ThreadingService threadingService, MediaAvailability availability, TSort sort, bool isGrouped)
         {
             this.threading = threadingService.CheckNonNull("threadingService");
             this.availabilityFilter = availability;
             this.sortBy = sort;
-            this.isGrouped = grouped;
+            this.isGrouped = isGrouped;
         }
 
         public event EventHandler<DataSourceChangedEventArgs> DataSourceChanged
