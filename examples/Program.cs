@@ -13,12 +13,16 @@ namespace Examples
             string command = args.Length > 0 ? args[0] : "";
             switch (command)
             {
+                case "tile1" when args.Length >= 2:
+                    return TileExample.RunV1(args);
+                case "tile2" when args.Length >= 2:
+                    return TileExample.RunV2(args);
                 case "events":
                     return EventsExample.Run();
                 case "collection" when args.Length == 2:
                     return CollectionExample.Run(args[1]);
                 default:
-                    Console.Error.WriteLine("usage: examples events | collection FILE");
+                    Console.Error.WriteLine("usage: examples tile1 STATE [ARTIST [ART [MEDIA-ID]]] | tile2 STATE [ARTIST [ARTIST-ID]] | collection FILE | events");
                     return 2;
             }
         }
