@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Windows.UI.StartScreen;
 
 namespace BrataLio.BaseViewModel.Helpers
@@ -10,6 +11,12 @@ namespace BrataLio.BaseViewModel.Helpers
             // Drops the first character; an empty Arguments string throws
             // ArgumentOutOfRangeException.
             return tile.Arguments.Substring(1);
+        }
+
+        public static void WriteString(this BinaryWriter writer, string value)
+        {
+            // BinaryWriter.Write throws on null, so null is written as an empty string.
+            writer.Write(value ?? string.Empty);
         }
     }
 }
