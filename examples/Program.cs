@@ -19,12 +19,14 @@ namespace Examples
                     return TileExample.RunV2(args);
                 case "events":
                     return EventsExample.Run();
+                case "frame":
+                    return FrameExample.Run();
                 case "viewmodel" when args.Length == 2:
                     return ViewModelExample.Run(args[1]);
                 case "collection" when args.Length == 2:
                     return CollectionExample.Run(args[1]);
                 default:
-                    Console.Error.WriteLine("usage: examples tile1 STATE [ARTIST [ART [MEDIA-ID]]] | tile2 STATE [ARTIST [ARTIST-ID]] | viewmodel URL | collection FILE | events");
+                    Console.Error.WriteLine("usage: examples tile1 STATE [ARTIST [ART [MEDIA-ID]]] | tile2 STATE [ARTIST [ARTIST-ID]] | frame | viewmodel URL | collection FILE | events");
                     return 2;
             }
         }

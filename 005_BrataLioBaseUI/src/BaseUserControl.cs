@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
@@ -15,7 +14,6 @@ using System.Linq.Expressions;
 using BrataLio.ServiceProvider;
 
 using BrataLio.ViewModel;
-using System.Windows.Controls.Primitives;
 
 
 namespace BrataLio.BaseUI
