@@ -13,6 +13,10 @@ namespace Examples
             string command = args.Length > 0 ? args[0] : "";
             switch (command)
             {
+                case "sync":
+                    return TaskExample.RunSync(args);
+                case "appupdate" when args.Length >= 2:
+                    return TaskExample.RunAppUpdate(args);
                 case "tile1" when args.Length >= 2:
                     return TileExample.RunV1(args);
                 case "tile2" when args.Length >= 2:
@@ -26,7 +30,7 @@ namespace Examples
                 case "collection" when args.Length == 2:
                     return CollectionExample.Run(args[1]);
                 default:
-                    Console.Error.WriteLine("usage: examples tile1 STATE [ARTIST [ART [MEDIA-ID]]] | tile2 STATE [ARTIST [ARTIST-ID]] | frame | viewmodel URL | collection FILE | events");
+                    Console.Error.WriteLine("usage: examples sync [REASON] | appupdate SETTINGS-FILE ARGUMENTS... | tile1 STATE [ARTIST [ART [MEDIA-ID]]] | tile2 STATE [ARTIST [ARTIST-ID]] | frame | viewmodel URL | collection FILE | events");
                     return 2;
             }
         }

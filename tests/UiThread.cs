@@ -1,4 +1,6 @@
 using System;
+using System.IO.IsolatedStorage;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using Xunit;
@@ -9,6 +11,19 @@ using Xunit;
 
 namespace Tests
 {
+    static class NewPhone
+    {
+        /// <summary>
+        /// Each run starts with an empty app store, as on a new phone.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void EmptyTheAppStore()
+        {
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                store.Remove();
+        }
+    }
+
     /// <summary>
     /// Runs a test's work on the app's UI thread and waits for it.
     /// </summary>

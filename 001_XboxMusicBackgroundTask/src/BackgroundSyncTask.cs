@@ -46,6 +46,7 @@ namespace XboxMusic.BackgroundTask
 
             // Create and kick off the sync worker
             syncWorker = new SyncWorker();
+            taskInstance.Canceled += this.OnCanceled;
             // The task stays open only after the worker invokes RequestDeferral; until then
             // nothing holds it.
             syncWorker.Run(

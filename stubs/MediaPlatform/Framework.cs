@@ -1,6 +1,7 @@
-// Stand-in for the media platform's framework (Microsoft.Entertainment.Application.Application)
-// and its image manager (Microsoft.Entertainment.ImageManager). The cloud side is not here: the
-// image manager finds only the images that the host's part put in the app's image cache.
+// Stand-in for the media platform's framework (Microsoft.Entertainment.Application.Application),
+// with its event log and the background work it does for a task, and for its image manager
+// (Microsoft.Entertainment.ImageManager). The cloud side is not here: the work takes the time the
+// host's part sets, and the image manager finds only the images the host put in the image cache.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -40,6 +41,43 @@ namespace Microsoft.Entertainment.Application
             {
                 this.up = true;
                 Interlocked.Increment(ref running);
+            }
+        }
+
+        /// <summary>
+        /// The host's part: how long the cloud side takes over a task's background work.
+        /// </summary>
+        public static TimeSpan BackgroundWorkDuration = TimeSpan.Zero;
+
+        /// <summary>
+        /// The framework's event log, in order.
+        /// </summary>
+        public static readonly List<string> EventLog = new List<string>();
+
+        public void LogEvent(string name)
+        {
+            lock (EventLog)
+            {
+                EventLog.Add(name);
+            }
+        }
+
+        /// <summary>
+        /// The framework's background work for a task; it ends when done or when cancelled.
+        /// </summary>
+        public async Task RunBackgroundTaskAsync(string taskName, CancellationToken cancel)
+        {
+            if (!this.up)
+                throw new InvalidOperationException("The framework is not running.");
+            this.LogEvent(taskName + " started");
+            try
+            {
+                await Task.Delay(BackgroundWorkDuration, cancel);
+                this.LogEvent(taskName + " done");
+            }
+            catch (OperationCanceledException)
+            {
+                this.LogEvent(taskName + " ended early");
             }
         }
 

@@ -94,7 +94,7 @@ namespace System.Windows.Controls
             this.children = new UIElementCollection(this);
         }
 
-        public new UIElementCollection Children
+        public UIElementCollection Children
         {
             get { return this.children; }
         }

@@ -15,7 +15,14 @@ namespace BrataLio.ViewModel
             this.execute = execute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// The command can always run, so this is never raised.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
 
         public bool CanExecute(object parameter)
         {

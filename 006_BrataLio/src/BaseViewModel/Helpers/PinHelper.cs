@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO.IsolatedStorage;
 using System.Net;
 using System.IO;
@@ -9,6 +10,8 @@ using BrataLio.ViewModel;
 using System.Windows.Media.Imaging;
 using System.Windows.Input;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Windows.UI.StartScreen;
 
 namespace BrataLio.BaseViewModel.Helpers
 {
@@ -149,6 +152,33 @@ namespace BrataLio.BaseViewModel.Helpers
             else
             {
                 shellTile.Update(pinTileData);
+            }
+        }
+
+        /// <summary>
+        /// Tells whether a pinned secondary tile still opens a redirect address, the form that
+        /// pinning makes.
+        /// </summary>
+        public static bool TilesNeedUpdate()
+        {
+            var tiles = SecondaryTile.FindAllAsync().AsTask().GetAwaiter().GetResult();
+            return tiles.Any(tile => tile.NavigationUrl().Contains("/redirect%3fguid="));
+        }
+
+        /// <summary>
+        /// Points each secondary tile whose address the mapping holds at the mapped page address,
+        /// keeping the leading character of its arguments.
+        /// </summary>
+        public static async Task MigrateTiles(IDictionary<string, string> mapping)
+        {
+            foreach (var tile in await SecondaryTile.FindAllAsync())
+            {
+                string pageUrl;
+                if (mapping.TryGetValue(tile.NavigationUrl(), out pageUrl))
+                {
+                    tile.Arguments = tile.Arguments.Substring(0, 1) + pageUrl;
+                    await tile.UpdateAsync();
+                }
             }
         }
 
