@@ -148,6 +148,36 @@ namespace Tests
             Assert.Equal("TestResult", new TestResult().ClassID);
         }
 
+        static string Stored(IsolatedImage image)
+        {
+            for (int i = 0; i < 200 && !(image.Source ?? "").StartsWith("isostore:"); i++)
+                Thread.Sleep(50);
+            using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+            using (var reader = new StreamReader(store.OpenFile(image.Source.Substring("isostore:".Length), FileMode.Open)))
+                return reader.ReadToEnd();
+        }
+
+        [Fact]
+        public void AnImageShowsItsPlaceholderUntilItIsDownloadedIntoIsolatedStorage()
+        {
+            var main = TestApp.Start();
+            using (var server = new LocalServer())
+            {
+                server.Pages["/art/cover.jpg"] = Encoding.UTF8.GetBytes("cover bytes");
+                var state = new StateInfo("Id~1|Image~" + server.Address + "art/cover.jpg");
+                Assert.Equal("cover bytes", Stored(state.Image));
+
+                // A lazy image waits for LoadIsoImages; a relative address takes the current service's host.
+                main.CurrentService = new TestRequest { Request = server.Address + "news/today" };
+                var image = new IsolatedImage(null, "placeholder.png", ImageSize.Small, lazyLoad: true);
+                image.LoadUrl("/art/cover.jpg?size=2", ImageSize.Small, addDomain: true, lazyLoad: true);
+                Thread.Sleep(100);
+                Assert.Equal("placeholder.png", image.Source);
+                image.LoadIsoImages();
+                Assert.Equal("cover bytes", Stored(image));
+            }
+        }
+
         [Fact]
         public void PropertyChangesRaisedOffTheUIThreadArriveOnIt()
         {
