@@ -48,7 +48,10 @@ namespace Examples
             return 0;
         }
 
-        static BackgroundTaskInstance Run(string assembly, string entryPoint, string name)
+        /// <summary>
+        /// Loads the task by its entry point from its part's assembly and runs it as the broker does.
+        /// </summary>
+        internal static BackgroundTaskInstance Run(string assembly, string entryPoint, string name)
         {
             var type = Assembly.Load(assembly).GetType(entryPoint, throwOnError: true);
             var task = (IBackgroundTask)Activator.CreateInstance(type, nonPublic: true);

@@ -1,8 +1,6 @@
 using System;
-using System.Reflection;
 using Microsoft.Entertainment;
 using Microsoft.Entertainment.Playback;
-using Windows.ApplicationModel.Background;
 using Windows.UI.Notifications;
 
 namespace Examples
@@ -41,10 +39,7 @@ namespace Examples
             MediaQueue.Items.Add(item);
             MediaQueue.CurrentItemIndex = 0;
 
-            var type = Assembly.Load(assembly).GetType("XboxMusic.TileUpdateTask.LiveTileUpdateTask", throwOnError: true);
-            var task = (IBackgroundTask)Activator.CreateInstance(type);
-            var instance = new BackgroundTaskInstance("LiveTileUpdateTask");
-            task.Run(instance);
+            var instance = TaskExample.Run(assembly, "XboxMusic.TileUpdateTask.LiveTileUpdateTask", "LiveTileUpdateTask");
             if (instance.DeferralTaken.Wait(TimeSpan.FromSeconds(1)))
             {
                 instance.DeferralTaken.Result.Completed.Wait();

@@ -81,11 +81,12 @@ namespace Microsoft.Entertainment.Queries
                 var groups = new List<object>();
                 if (this.GroupsEnabled != 0)
                 {
-                    for (int first = 0; first < rows.Count; )
+                    // Rows are ordered by their group first, so each group's rows are together.
+                    int first = 0;
+                    foreach (var group in rows.GroupBy(row => CharacterGroupings.GroupOf(row.SortKey)))
                     {
-                        string title = CharacterGroupings.GroupOf(rows[first].SortKey);
-                        int count = rows.Skip(first).TakeWhile(row => CharacterGroupings.GroupOf(row.SortKey) == title).Count();
-                        groups.Add(new { Title = title, FirstItemIndex = first, Count = count, ItemsCount = count });
+                        int count = group.Count();
+                        groups.Add(new { Title = group.Key, FirstItemIndex = first, Count = count, ItemsCount = count });
                         first += count;
                     }
                 }
@@ -116,7 +117,6 @@ namespace Microsoft.Entertainment.Queries
             public string Key;
             public string SortKey;
             public object Data;
-            public string Json;
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace Microsoft.Entertainment.Queries
 
         private protected static Row MakeRow(string key, string sortKey, object data)
         {
-            return new Row { Key = key, SortKey = sortKey ?? "", Data = data, Json = JsonSerializer.Serialize(data) };
+            return new Row { Key = key, SortKey = sortKey ?? "", Data = data };
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace Microsoft.Entertainment.Queries
                 var old = before.FirstOrDefault(row => row.Key == after[i].Key);
                 if (old == null)
                     changes.Add(new { change = "Add", index = i });
-                else if (old.Json != after[i].Json)
+                else if (JsonSerializer.Serialize(old.Data) != JsonSerializer.Serialize(after[i].Data))
                     changes.Add(new { change = "Update", index = i });
             }
             if (changes.Count > 0)
