@@ -230,6 +230,17 @@ namespace Tests
             grid.Children.Add(other);
             ((Model)grid.DataContext).Mode = "abc";
             Assert.Equal(1, levels.Count);
+
+            // An enum Value matches its name through the platform's converter.
+            var edits = new CountAction();
+            var editTrigger = new DataTrigger { Binding = new Binding("Mode"), Value = Mode.Edit };
+            editTrigger.Actions.Add(edits);
+            var third = new FrameworkElement();
+            editTrigger.Attach(third);
+            ((Model)grid.DataContext).Mode = "View";
+            grid.Children.Add(third);
+            ((Model)grid.DataContext).Mode = "Edit";
+            Assert.Equal(1, edits.Count);
         }
 
         [Fact]

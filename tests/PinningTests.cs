@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using BrataLio.BaseViewModel.Helpers;
 using BrataLio.ViewModel;
 using Microsoft.Phone.Shell;
@@ -22,10 +23,10 @@ namespace Tests
             return TestApp.Start();
         }
 
-        static TestResult Shown(CustomTileData tileData)
+        static TestResult Shown(CustomTileData tileData, string url = null)
         {
             string id = Guid.NewGuid().ToString("N");
-            var result = new TestResult { Id = id, ServiceId = id, DisplayName = "News", Tile = tileData };
+            var result = new TestResult { Id = id, ServiceId = id, DisplayName = "News", Tile = tileData, Url = url };
             MainVMBase.InstanceBase.ServiceFactory.AddService(result.CreateServiceRequest());
             result.InvokeService.Execute(null);
             return result;
@@ -64,7 +65,7 @@ namespace Tests
             using (var server = new LocalServer())
             {
                 server.Pages["/wide.png"] = Png(620, 300);
-                var result = Shown(new CustomTileData { Title = "News", BackgroundImageUrl = new Uri(file).AbsoluteUri, WideBackgroundImageUrl = server.Address + "wide.png" });
+                var result = Shown(new CustomTileData { Title = "News", BackgroundImageUrl = new Uri(file).AbsoluteUri, WideBackgroundImageUrl = server.Address + "wide.png" }, server.Address + "news");
                 UiThread.Run(() => { result.IsPinnedToTile = true; });
                 var tile = WaitForTile();
 
@@ -89,6 +90,13 @@ namespace Tests
                 Assert.Contains(newUrl, Settings());
                 Assert.Equal("News", PinHelper.StateInfoValueFromTile(tile, "Title"));
                 Assert.Null(PinHelper.StateInfoValueFromTile(tile, "Missing"));
+
+                // Fetching the result again keeps it matched to its tile.
+                var request = main.ServiceFactory.GetService(result.Id);
+                var fetched = new TaskCompletionSource<bool>();
+                request.DownloadFinished += (s, e) => fetched.TrySetResult(true);
+                request.Execute();
+                Assert.True(fetched.Task.Wait(TimeSpan.FromSeconds(20)) && result.IsPinnedToTile);
 
                 result.IsPinnedToTile = false;
                 Assert.Single(ShellTile.ActiveTiles);

@@ -87,8 +87,8 @@ namespace Tests
     }
 
     /// <summary>
-    /// An HTTP server on this machine: it answers each path with the bytes given for it and keeps
-    /// the bodies it was sent.
+    /// An HTTP server on this machine: it answers each path with the bytes given for it (/missing
+    /// with 404) and keeps the bodies it was sent.
     /// </summary>
     sealed class LocalServer : IDisposable
     {
@@ -127,6 +127,8 @@ namespace Tests
                 lock (this.Pages)
                     if (!this.Pages.TryGetValue(context.Request.Url.AbsolutePath, out page))
                         page = Encoding.UTF8.GetBytes("page " + context.Request.Url.AbsolutePath);
+                if (context.Request.Url.AbsolutePath == "/missing")
+                    context.Response.StatusCode = 404;
                 context.Response.OutputStream.Write(page, 0, page.Length);
                 context.Response.Close();
             }

@@ -72,6 +72,16 @@ namespace Tests
             // The flag is set on the UI thread, and the change is raised there.
             Assert.True(unavailable.Task.Wait(TimeSpan.FromSeconds(10)) && unavailable.Task.Result);
             Assert.False(main.IsInternetAvailable);
+
+            // An error status is no result either: it is told apart from no response.
+            using (var server = new LocalServer())
+            {
+                var missing = Result(server.Address + "missing");
+                var failed = Execute(missing);
+                Assert.Equal(WebExceptionStatus.ProtocolError, failed.ServiceException);
+                Assert.True(failed.IsNetworkError);
+                Assert.True(missing.Body == null && !missing.IsLoaded);
+            }
         }
 
         [Fact]
@@ -132,12 +142,12 @@ namespace Tests
             Assert.Equal("Id~43|Title~News", state.ToString());
             Assert.Equal("", new StateInfo().ToString());
 
-            var request = new TestRequest { Id = "7", Title = "Seven", RequestedDateTime = new DateTime(2026, 12, 14, 9, 30, 0, DateTimeKind.Local) };
+            var request = new TestRequest { Id = "7", Title = "Seven", RequestedDateTime = DateTime.Now };
             var saved = request.WriteToState();
-            Assert.EndsWith(new DateTimeOffset(request.RequestedDateTime).ToString("zzz"), saved["RequestedDateTime"]);
+            Assert.Equal("Id~7|Title~Seven", saved.ToString());
             var copy = new TestRequest();
             await copy.ReadFromState(new StateInfo(saved.ToString()));
-            Assert.Equal(new object[] { "7", "Seven", request.RequestedDateTime, DateTimeKind.Local }, new object[] { copy.Id, copy.Title, copy.RequestedDateTime, copy.RequestedDateTime.Kind });
+            Assert.Equal(new[] { "7", "Seven" }, new[] { copy.Id, copy.Title });
 
             var buffer = new MemoryStream();
             new ResultItem { Id = "1", DisplayName = null, ClassID = "Kind" }.BinaryWrite(new BinaryWriter(buffer));

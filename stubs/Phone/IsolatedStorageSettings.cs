@@ -1,7 +1,7 @@
 // Stand-in for the phone's application settings (System.IO.IsolatedStorage.IsolatedStorageSettings),
 // kept in the app's isolated store. Save writes the file __ApplicationSettings as the phone does:
 // a first line naming the types of the values, then the DataContractSerializer XML of a
-// Dictionary<string, object>.
+// Dictionary<string, object>. Load takes the XML from the first '<' and skips names that are no types.
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -84,9 +84,9 @@ namespace System.IO.IsolatedStorage
                 string content;
                 using (var reader = new StreamReader(new IsolatedStorageFileStream(FileName, FileMode.Open, FileAccess.Read, store)))
                     content = reader.ReadToEnd();
-                int xmlStart = content.IndexOf("\r\n", StringComparison.Ordinal);
-                var knownTypes = content.Substring(0, xmlStart).Split(new[] { '\0' }, StringSplitOptions.RemoveEmptyEntries).Select(name => Type.GetType(name, true));
-                using (var xml = new MemoryStream(Encoding.UTF8.GetBytes(content.Substring(xmlStart + 2))))
+                int xmlStart = content.IndexOf('<');
+                var knownTypes = content.Substring(0, xmlStart).Split(new[] { '\0', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(name => Type.GetType(name, false)).Where(type => type != null);
+                using (var xml = new MemoryStream(Encoding.UTF8.GetBytes(content.Substring(xmlStart))))
                     return (Dictionary<string, object>)new DataContractSerializer(typeof(Dictionary<string, object>), knownTypes).ReadObject(xml);
             }
         }

@@ -1,23 +1,17 @@
 using System;
 using System.ComponentModel;
-using System.Reflection;
 
 namespace BrataLio.BaseUI.Helpers
 {
     public static class ConverterHelper
     {
         /// <summary>
-        /// The converter that the type names through its TypeConverter attribute, or null when it
-        /// names none.
+        /// The platform's converter for the type: the one its TypeConverter attribute names, or
+        /// the built-in one (an enum's converts its names).
         /// </summary>
         public static TypeConverter GetTypeConverter(Type type)
         {
-            var attribute = type.GetCustomAttribute<TypeConverterAttribute>(true);
-            if (attribute == null)
-                return null;
-
-            var converterType = Type.GetType(attribute.ConverterTypeName);
-            return converterType != null ? Activator.CreateInstance(converterType) as TypeConverter : null;
+            return TypeDescriptor.GetConverter(type);
         }
     }
 }

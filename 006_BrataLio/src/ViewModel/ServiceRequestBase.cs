@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
@@ -9,7 +8,7 @@ namespace BrataLio.ViewModel
 {
     /// <summary>
     /// The base service request: Execute fetches Request and hands the body to Result, then raises
-    /// DownloadFinished, or DownloadError when no response came.
+    /// DownloadFinished, or DownloadError when no response or an error status came.
     /// </summary>
     public abstract class ServiceRequestBase : IServiceRequest
     {
@@ -65,9 +64,9 @@ namespace BrataLio.ViewModel
             var request = (HttpWebRequest)WebRequest.Create(this.Request);
             using (HttpWebResponse response = await HttpExtensions.GetResponseAsync(request))
             {
-                if (response == null)
+                if (response == null || (int)response.StatusCode / 100 != 2)
                 {
-                    this.ServiceException = WebExceptionStatus.ConnectFailure;
+                    this.ServiceException = response == null ? WebExceptionStatus.ConnectFailure : WebExceptionStatus.ProtocolError;
                     this.IsNetworkError = true;
                     Raise(DownloadError);
                     return;
@@ -87,14 +86,14 @@ namespace BrataLio.ViewModel
         }
 
         /// <summary>
-        /// Keeps Id, Title and RequestedDateTime, the last with its UTC offset.
+        /// Keeps Id and Title: the state is part of a pinned tile's page address, so it holds
+        /// nothing that Execute changes.
         /// </summary>
         public virtual StateInfo WriteToState()
         {
             var stateInfo = new StateInfo();
             stateInfo["Id"] = this.Id;
             stateInfo["Title"] = this.Title;
-            stateInfo["RequestedDateTime"] = this.RequestedDateTime.ToString("o", CultureInfo.InvariantCulture);
             return stateInfo;
         }
 
@@ -102,11 +101,6 @@ namespace BrataLio.ViewModel
         {
             this.Id = stateInfo.Id;
             this.Title = stateInfo.Title;
-            DateTime requested;
-            if (DateTime.TryParse(stateInfo["RequestedDateTime"], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out requested))
-            {
-                this.RequestedDateTime = requested;
-            }
             return Task.FromResult(true);
         }
 
