@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using BrataLio.BaseViewModel.Helpers;
 using BrataLio.ViewModel;
 using Microsoft.Phone.Shell;
@@ -92,11 +91,8 @@ namespace Tests
                 Assert.Null(PinHelper.StateInfoValueFromTile(tile, "Missing"));
 
                 // Fetching the result again keeps it matched to its tile.
-                var request = main.ServiceFactory.GetService(result.Id);
-                var fetched = new TaskCompletionSource<bool>();
-                request.DownloadFinished += (s, e) => fetched.TrySetResult(true);
-                request.Execute();
-                Assert.True(fetched.Task.Wait(TimeSpan.FromSeconds(20)) && result.IsPinnedToTile);
+                ViewModelTests.Execute(result);
+                Assert.True(result.Body == "page /news" && result.IsPinnedToTile);
 
                 result.IsPinnedToTile = false;
                 Assert.Single(ShellTile.ActiveTiles);

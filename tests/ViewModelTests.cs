@@ -20,7 +20,7 @@ namespace Tests
             return new TestResult { Id = id, ServiceId = id, DisplayName = "Result", Url = url };
         }
 
-        static IServiceRequest Execute(TestResult result, Func<IServiceRequest, TaskCompletionSource<string>, bool> listen = null)
+        internal static IServiceRequest Execute(TestResult result)
         {
             var request = MainVMBase.InstanceBase.ServiceFactory.GetService(result);
             var done = new TaskCompletionSource<string>();
