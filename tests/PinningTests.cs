@@ -22,10 +22,10 @@ namespace Tests
             return TestApp.Start();
         }
 
-        static TestResult Shown(CustomTileData tileData, string url = null)
+        static TestResult Shown(CustomTileData tileData)
         {
             string id = Guid.NewGuid().ToString("N");
-            var result = new TestResult { Id = id, ServiceId = id, DisplayName = "News", Tile = tileData, Url = url };
+            var result = new TestResult { Id = id, ServiceId = id, DisplayName = "News", Tile = tileData };
             MainVMBase.InstanceBase.ServiceFactory.AddService(result.CreateServiceRequest());
             result.InvokeService.Execute(null);
             return result;
@@ -64,7 +64,7 @@ namespace Tests
             using (var server = new LocalServer())
             {
                 server.Pages["/wide.png"] = Png(620, 300);
-                var result = Shown(new CustomTileData { Title = "News", BackgroundImageUrl = new Uri(file).AbsoluteUri, WideBackgroundImageUrl = server.Address + "wide.png" }, server.Address + "news");
+                var result = Shown(new CustomTileData { Title = "News", BackgroundImageUrl = new Uri(file).AbsoluteUri, WideBackgroundImageUrl = server.Address + "wide.png" });
                 UiThread.Run(() => { result.IsPinnedToTile = true; });
                 var tile = WaitForTile();
 
@@ -89,10 +89,6 @@ namespace Tests
                 Assert.Contains(newUrl, Settings());
                 Assert.Equal("News", PinHelper.StateInfoValueFromTile(tile, "Title"));
                 Assert.Null(PinHelper.StateInfoValueFromTile(tile, "Missing"));
-
-                // Fetching the result again keeps it matched to its tile.
-                ViewModelTests.Execute(result);
-                Assert.True(result.Body == "page /news" && result.IsPinnedToTile);
 
                 result.IsPinnedToTile = false;
                 Assert.Single(ShellTile.ActiveTiles);

@@ -20,7 +20,7 @@ namespace Tests
             return new TestResult { Id = id, ServiceId = id, DisplayName = "Result", Url = url };
         }
 
-        internal static IServiceRequest Execute(TestResult result)
+        static IServiceRequest Execute(TestResult result)
         {
             var request = MainVMBase.InstanceBase.ServiceFactory.GetService(result);
             var done = new TaskCompletionSource<string>();
@@ -142,12 +142,12 @@ namespace Tests
             Assert.Equal("Id~43|Title~News", state.ToString());
             Assert.Equal("", new StateInfo().ToString());
 
-            var request = new TestRequest { Id = "7", Title = "Seven", RequestedDateTime = DateTime.Now };
+            var request = new TestRequest { Id = "7", Title = "Seven", RequestedDateTime = new DateTime(2026, 12, 14, 9, 30, 0, DateTimeKind.Local) };
             var saved = request.WriteToState();
-            Assert.Equal("Id~7|Title~Seven", saved.ToString());
+            Assert.EndsWith(new DateTimeOffset(request.RequestedDateTime).ToString("zzz"), saved["RequestedDateTime"]);
             var copy = new TestRequest();
             await copy.ReadFromState(new StateInfo(saved.ToString()));
-            Assert.Equal(new[] { "7", "Seven" }, new[] { copy.Id, copy.Title });
+            Assert.Equal(new object[] { "7", "Seven", request.RequestedDateTime, DateTimeKind.Local }, new object[] { copy.Id, copy.Title, copy.RequestedDateTime, copy.RequestedDateTime.Kind });
 
             var buffer = new MemoryStream();
             new ResultItem { Id = "1", DisplayName = null, ClassID = "Kind" }.BinaryWrite(new BinaryWriter(buffer));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
@@ -86,14 +87,14 @@ namespace BrataLio.ViewModel
         }
 
         /// <summary>
-        /// Keeps Id and Title: the state is part of a pinned tile's page address, so it holds
-        /// nothing that Execute changes.
+        /// Keeps Id, Title and RequestedDateTime, the last with its UTC offset.
         /// </summary>
         public virtual StateInfo WriteToState()
         {
             var stateInfo = new StateInfo();
             stateInfo["Id"] = this.Id;
             stateInfo["Title"] = this.Title;
+            stateInfo["RequestedDateTime"] = this.RequestedDateTime.ToString("o", CultureInfo.InvariantCulture);
             return stateInfo;
         }
 
@@ -101,6 +102,11 @@ namespace BrataLio.ViewModel
         {
             this.Id = stateInfo.Id;
             this.Title = stateInfo.Title;
+            DateTime requested;
+            if (DateTime.TryParse(stateInfo["RequestedDateTime"], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out requested))
+            {
+                this.RequestedDateTime = requested;
+            }
             return Task.FromResult(true);
         }
 
