@@ -24,7 +24,7 @@ namespace Tests
             public int Count { get { return 40; } }
             public string GroupName { get; set; }
             public void LoadIsoImages(int startIndex, int count) { this.ImageRequests.Add(startIndex + "+" + count); }
-            public void UnLoadImages() { }
+            public void UnLoadImages() { this.ImageRequests.Add("unloaded"); }
         }
 
         class ListView : BaseUserControl
@@ -105,6 +105,8 @@ namespace Tests
             Assert.Same(view, frame.Children[0]);
             Assert.Equal(500, view.Scroll.VerticalOffset);
             Assert.Equal("8+10", result.ImageRequests[result.ImageRequests.Count - 1]);
+            frame.OnBackNavigation(new CancelEventArgs());
+            Assert.Equal("unloaded", result.ImageRequests[result.ImageRequests.Count - 1]);
 
             bool unloaded = false;
             request.Result = new UnloadResult(() => unloaded = true);

@@ -138,9 +138,9 @@ namespace Tests
             song.CanPurchaseStream = false;
             Assert.True(song.CanPlay); // computed once, then kept
             Assert.True(song.IsOnSD);
-            Assert.False(song.IsAvailableForDownload);
-            song.HasPurchased = false;
             Assert.True(song.IsAvailableForDownload);
+            song.CanPurchaseDownload = song.CanSubscriptionDownload = song.HasPurchased = false;
+            Assert.False(song.IsAvailableForDownload);
             Assert.False(new SongHeader().CanPlay);
 
             Assert.True(new AlbumHeader { LocalTracksCount = 0, TotalTracksCount = 0 }.IsLocalMedia);

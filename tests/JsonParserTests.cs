@@ -43,6 +43,7 @@ namespace Tests
             {
                 Assert.Null(EntPlatJsonParser.ParseSongHeaders("{not json").ResultSet);
                 Assert.Empty(EntPlatJsonParser.ParseGroups("[1,").Groups);
+                Assert.Empty(EntPlatJsonParser.ParseChanges("{not json").Changes);
             }
             finally
             {

@@ -77,11 +77,12 @@ namespace Tests
                 {
                     foreach (var image in new[] { data.BackgroundImage, data.WideBackgroundImage })
                     {
+                        var size = image == data.BackgroundImage ? new[] { 300, 200 } : new[] { 620, 300 };
                         Assert.StartsWith("isostore:Shared/ShellContent/", image.OriginalString);
                         using (var saved = store.OpenFile(image.OriginalString.Substring("isostore:".Length), FileMode.Open))
                         {
                             var info = Image.Identify(saved, out var format);
-                            Assert.Equal(new object[] { 173, 173, "JPEG" }, new object[] { info.Width, info.Height, format.Name });
+                            Assert.Equal(new object[] { size[0], size[1], "JPEG" }, new object[] { info.Width, info.Height, format.Name });
                         }
                     }
                 }
@@ -95,6 +96,7 @@ namespace Tests
                 Assert.False(main.UrlMapper.ContainsKey(newUrl));
                 Assert.DoesNotContain(newUrl, Settings());
                 Assert.Equal(newUrl, main.VolatileUrlMapper.Keys.Single());
+                Assert.Null(PinHelper.StateInfoValueFromTile(tile, "Title"));
             }
         }
 
@@ -111,6 +113,8 @@ namespace Tests
             Assert.False(result.IsPinnedToTile);
             Assert.Empty(main.UrlMapper);
             Assert.False(new TestResult().IsPinnedToTile);
+            new TestResult().IsPinnedToTile = true;
+            Assert.Single(ShellTile.ActiveTiles);
         }
     }
 }

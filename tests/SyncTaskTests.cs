@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using BrataLio.ViewModel;
 using Windows.ApplicationModel.Background;
 using Windows.UI.StartScreen;
@@ -113,6 +114,16 @@ namespace Tests
 
             Assert.Equal("", RunAppUpdate());
             Assert.Equal(new[] { "#" + Page, "#/Other.xaml", "#/redirect%3fguid=unknown" }, Tiles());
+
+            // A cancel that arrives before the migration ends the work once the tiles are migrated.
+            Pin("#" + Redirect);
+            int logStart = Framework.EventLog.Count;
+            var instance = new BackgroundTaskInstance("appupdate");
+            instance.DeferralTaken.ContinueWith(t => instance.Cancel(BackgroundTaskCancellationReason.Abort), TaskContinuationOptions.ExecuteSynchronously);
+            Broker.Load("003_XboxMusicAppUpdateTask", "XboxMusic.AppUpdateTask.AppUpdateTask").Run(instance);
+            Broker.Completed(instance);
+            Assert.Equal(new[] { "BackgroundTaskCanceled_Abort", "appupdate started", "appupdate ended early" }, LogSince(logStart));
+            Assert.Equal(new[] { "#" + Page }, Tiles());
         }
 
         [Fact]

@@ -89,7 +89,7 @@ namespace Tests
             Assert.Equal(new[] { "Reserved", "Music" }, Texts());
 
             var id = Guid.NewGuid();
-            Queue(PlayState.Playing, new MediaItem { ArtUrl = "missing.jpg", MediaId = id });
+            Queue(PlayState.Playing, new MediaItem { MediaId = id });
             RunV1();
             Assert.Equal(string.Format("http://musicimage.xboxlive.com/catalog/music.{0}/image?locale={1}&w=240&h=240&mode=scale", id, CultureInfo.CurrentUICulture.Name),
                 Images().Distinct().Single());

@@ -101,6 +101,11 @@ namespace Tests
                     Assert.Equal(HttpStatusCode.OK, response.StatusCode);
                 Assert.Equal("name=value", server.Received.Single());
             }
+
+            var unreachable = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + LocalServer.FreePort() + "/post");
+            unreachable.Method = "POST";
+            unreachable.AllowWriteStreamBuffering = false;
+            await Assert.ThrowsAsync<WebException>(() => HttpExtensions.GetRequestStreamAsync(unreachable).WaitAsync(TimeSpan.FromSeconds(20)));
         }
 
         [Fact]

@@ -74,7 +74,7 @@ namespace XboxMusic.TileUpdateTask
                     // local file path
                     imageUri = currentMediaItem.ArtPath;
                 }
-                else if (!string.IsNullOrEmpty(currentMediaItem.ArtUrl) && File.Exists(currentMediaItem.ArtUrl))
+                else if (!string.IsNullOrEmpty(currentMediaItem.ArtUrl))
                 {
                     // remote image path
                     imageUri = currentMediaItem.ArtUrl;

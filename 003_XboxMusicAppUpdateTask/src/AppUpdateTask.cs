@@ -25,6 +25,9 @@ namespace XboxMusic.AppUpdateTask
         public async void Run(IBackgroundTaskInstance taskInstance)
         {
             this.taskInstance = taskInstance;
+            // Made before the cancel handler is subscribed, so a cancel during the tile migration
+            // finds it and the work it runs afterwards ends at once.
+            this.syncWorker = new SyncWorker();
             this.taskInstance.Canceled += this.OnCanceled;
             // The deferral keeps the task alive past the return of this async void method; it is
             // completed only when the sync worker reports framework shutdown.
@@ -36,7 +39,6 @@ namespace XboxMusic.AppUpdateTask
                 await this.MigrateTiles();
             }
 
-            this.syncWorker = new SyncWorker();
             // ReleaseDeferral is passed as the shutdown handler, so the task ends when the worker
             // stops, including after a cancellation.
             this.syncWorker.Run(this.taskInstance.Task.Name, () => { }, new SyncWorker.FrameworkShutdownHandler(this.ReleaseDeferral));
@@ -65,8 +67,6 @@ namespace XboxMusic.AppUpdateTask
 
         private async void OnCanceled(IBackgroundTaskInstance sender, BackgroundTaskCancellationReason reason)
         {
-            // If cancellation arrives while tiles are still migrating, syncWorker is not yet
-            // assigned and this call throws.
             this.syncWorker.LogEvent(string.Format("BackgroundTaskCanceled_{0}", reason.ToString()));
 
             await this.syncWorker.Shutdown();

@@ -156,7 +156,7 @@ namespace BrataLio.BaseUI
             {
                 if (this.DataContext as IResults != null)
                 {
-                    (this.DataContext as ResultItem).UnLoad();
+                    (this.DataContext as IResults).UnLoadImages();
                 }
             }
         }

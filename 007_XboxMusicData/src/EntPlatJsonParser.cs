@@ -20,8 +20,9 @@ namespace XboxMusic.Data
             var jsonResult = ParseJson<EntPlatChangeSet>(fromJson);
 
             // The changes array is mapped lazily, so an unrecognised change name throws only when
-            // the caller enumerates, not here. A null changes array also fails at enumeration.
-            var dataSourceChanges = new DataSourceChangesResult(ParseChangesArray(jsonResult.changes), jsonResult.TotalCount);
+            // the caller enumerates, not here. A null changes array, as in the empty result of a
+            // parse failure, reads as no changes.
+            var dataSourceChanges = new DataSourceChangesResult(ParseChangesArray(jsonResult.changes ?? new EntPlatChange[0]), jsonResult.TotalCount);
 
             return dataSourceChanges;
         }

@@ -33,11 +33,11 @@ namespace XboxMusic.Data
         public bool HasPurchased { get; set; }
 
         /// <summary>
-        /// True when any one of the three flags is false. It is computed, not serialized.
+        /// True when any one of the three flags is true. It is computed, not serialized.
         /// </summary>
         public bool IsAvailableForDownload
         {
-            get { return (!CanPurchaseDownload || !CanSubscriptionDownload || !HasPurchased); }
+            get { return (CanPurchaseDownload || CanSubscriptionDownload || HasPurchased); }
         }
 
         [DataMember]

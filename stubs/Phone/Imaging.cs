@@ -34,6 +34,16 @@ namespace System.Windows.Media.Imaging
         {
             this.Pixels = source.Pixels.Clone();
         }
+
+        public int PixelWidth
+        {
+            get { return this.Pixels.Width; }
+        }
+
+        public int PixelHeight
+        {
+            get { return this.Pixels.Height; }
+        }
     }
 
     public static class Extensions

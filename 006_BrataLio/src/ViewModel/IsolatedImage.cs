@@ -95,8 +95,9 @@ namespace BrataLio.ViewModel
                 {
                     store.CreateDirectory("Images");
                     using (var file = new IsolatedStorageFileStream(fileName, FileMode.Create, FileAccess.Write, store))
+                    using (var image = e.Result)
                     {
-                        e.Result.CopyTo(file);
+                        image.CopyTo(file);
                     }
                 }
                 this.Source = "isostore:" + fileName;

@@ -200,9 +200,13 @@ namespace BrataLio.ViewModel
 			}
 			set
 			{
-				// Unlike the getter, the setter has no guard for an empty service id or a missing
-				// service.
+				// As in the getter, without a service id or its service no page address can be
+				// built, so there is nothing to pin or unpin.
 				var currentService = MainVMBase.InstanceBase.ServiceFactory.GetService(this.ServiceId);
+				if (currentService == null)
+				{
+					return;
+				}
 				var currentStateInfo = currentService.WriteToState();
 				var url = MainVMBase.PhonePage + "?id=" + this.ServiceId + "&StateInfo=" + currentStateInfo.ToString();
 
@@ -228,13 +232,12 @@ namespace BrataLio.ViewModel
 				}
 				else
 				{
-					// The volatile mapping only receives its first entry: once the dictionary
-					// exists, later unpins add nothing to it.
+					// The volatile mapping keeps every unpinned tile address.
 					if (MainVMBase.InstanceBase.VolatileUrlMapper == null)
 					{
 						MainVMBase.InstanceBase.VolatileUrlMapper = new Dictionary<string, string>();
-						MainVMBase.InstanceBase.VolatileUrlMapper.Add(newUrl, url);
 					}
+					MainVMBase.InstanceBase.VolatileUrlMapper[newUrl] = url;
 
 					urlMapper.Remove(newUrl);
 					MainVMBase.InstanceBase.UrlMapper = urlMapper;

@@ -15,9 +15,10 @@ namespace BrataLio.ViewModel
         //The base implementation of ServiceReuquestFactory is an object of Singleton "growable" requests cache
         //A subclass definition would impel a strict contract on how this dictionary would grow
 
-        // A lock object to test and add/delete an object as a block
+        // A lock object to test and add/delete an object as a block; static like the cache it
+        // guards, so every factory instance takes the same lock
 
-        private object dictionaryLock = new object();
+        private static object dictionaryLock = new object();
 
         //This requires the sub class to issue correct service requests and names as enumerations for best practice
         //This class uses these requests to avoid duplicate requests for identical services, so if a require get/read a

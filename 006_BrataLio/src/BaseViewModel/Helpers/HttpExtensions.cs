@@ -17,9 +17,17 @@ namespace BrataLio.BaseViewModel.Helpers
             // Use the APM as normal inside the extension method
             request.BeginGetRequestStream(asyncResponse =>
             {
-                // Retrieve the response, and set the TaskCompletionSource result
-                Stream result = request.EndGetRequestStream(asyncResponse);
-                taskComplete.TrySetResult(result);
+                try
+                {
+                    // Retrieve the response, and set the TaskCompletionSource result
+                    Stream result = request.EndGetRequestStream(asyncResponse);
+                    taskComplete.TrySetResult(result);
+                }
+                catch (WebException webExc)
+                {
+                    // A failure to open the stream faults the task, so awaiting callers see it.
+                    taskComplete.TrySetException(webExc);
+                }
             },
             request);
 
@@ -60,9 +68,9 @@ namespace BrataLio.BaseViewModel.Helpers
                     // result instead of a faulted task.
                     HttpWebResponse errorResponse = (HttpWebResponse)webExc.Response;
 
-                    // Any WebException marks the internet unavailable, including HTTP error
-                    // statuses that did return a response.
-                    ViewModel.MainVMBase.InstanceBase.Dispatcher.BeginInvoke(new Action<string>((s) => { ViewModel.MainVMBase.InstanceBase.IsInternetAvailable = false; }), "");
+                    // The internet counts as available only when a response arrived, such as an
+                    // HTTP error status.
+                    ViewModel.MainVMBase.InstanceBase.Dispatcher.BeginInvoke(new Action<string>((s) => { ViewModel.MainVMBase.InstanceBase.IsInternetAvailable = errorResponse != null; }), "");
                     // A WebException completes the task normally, so awaiting it never throws for
                     // web errors; callers must check the response.
                     taskComplete.TrySetResult(errorResponse);

@@ -80,11 +80,12 @@ namespace BrataLio.BaseViewModel.Helpers
                 try
                 {
                     //data received as file stream....
-                    var filestream = e.Result;
-
-                    // A failed download or decode is swallowed, so the tile is still built,
-                    // keeping the image URL it had for that property.
-                    pinTileData.GetType().GetProperty(propertyName).SetValue(pinTileData, this.GetIsoFilenameFromStream(filestream));
+                    using (var filestream = e.Result)
+                    {
+                        // A failed download or decode is swallowed, so the tile is still built,
+                        // keeping the image URL it had for that property.
+                        pinTileData.GetType().GetProperty(propertyName).SetValue(pinTileData, this.GetIsoFilenameFromStream(filestream));
+                    }
                 }
                 catch { }
 
@@ -122,9 +123,9 @@ namespace BrataLio.BaseViewModel.Helpers
 
                 using (var FS = new IsolatedStorageFileStream(imagePath, FileMode.OpenOrCreate, FileAccess.Write, IsoStore))
                 {
-                    // Every image is saved as 173x173 at quality 100, whatever its source size,
-                    // including the wide ones.
-                    writeableBitmap.SaveJpeg(FS, 173, 173, 0, 100);
+                    // Every image is saved at its source size and quality 100, so wide images stay
+                    // wide.
+                    writeableBitmap.SaveJpeg(FS, writeableBitmap.PixelWidth, writeableBitmap.PixelHeight, 0, 100);
                 }
             }
 
@@ -193,9 +194,9 @@ namespace BrataLio.BaseViewModel.Helpers
 				// follows a pipe; group 2 is the value up to the next pipe or equals sign.
 				string pattern = string.Format("StateInfo=([^=]+\\|{0}|{0})~([^=\\|]+)", key);
 				// With no mapping for the tile, FirstOrDefault gives a default pair whose Value is
-				// null.
+				// null, which is read as an empty address that holds no value.
 				string url = MainVMBase.InstanceBase.UrlMapper.Where(s => s.Key == tile.NavigationUri.OriginalString)
-															  .FirstOrDefault().Value;
+															  .FirstOrDefault().Value ?? string.Empty;
 				var match = Regex.Match(url, pattern);
 				if (match.Success)
 				{
