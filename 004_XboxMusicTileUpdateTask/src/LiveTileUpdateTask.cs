@@ -97,22 +97,22 @@ namespace XboxMusic.TileUpdateTask
                     tileUri2x1 = await imageManager.RetrieveImageForMediaAsync(mediaItem.ArtistId, ArtImageWidth_4x2, ArtImageHeight_4x2, (ImageSourceFilterFlag)18, (ImageResizeMode)0, (NetworkUsage)1, (ResolutionFallback)2, (ImageCacheType)1, String.Empty);
                 }
 
-                XmlNodeList imageList = tileDOM.GetElementsByTagName("binding");
-                foreach (IXmlNode imageONode in imageList)
+                XmlNodeList bindingList = tileDOM.GetElementsByTagName("binding");
+                foreach (IXmlNode bindingNode in bindingList)
                 {
-                    IXmlNode imageINode = imageONode.SelectSingleNode("image");
+                    IXmlNode imageNode = bindingNode.SelectSingleNode("image");
                     // Only the wide binding takes the 310x150 image; the small and medium bindings
                     // share the 150x150 one, so a renamed template string silently gives the wide
                     // tile square art.
-                    if (imageONode.Attributes.GetNamedItem("template").NodeValue.ToString() == "TileWide310x150_MusicVideo")
+                    if (bindingNode.Attributes.GetNamedItem("template").NodeValue.ToString() == "TileWide310x150_MusicVideo")
                     {
                         // An empty URI keeps the grey preview image from the template, so a failed
                         // or skipped art lookup still yields a valid tile.
-                        if(!String.IsNullOrEmpty(tileUri2x1))imageINode.Attributes.GetNamedItem("src").NodeValue = tileUri2x1;
+                        if(!String.IsNullOrEmpty(tileUri2x1))imageNode.Attributes.GetNamedItem("src").NodeValue = tileUri2x1;
                     }
                     else
                     {
-                        if (!String.IsNullOrEmpty(tileUri)) imageINode.Attributes.GetNamedItem("src").NodeValue = tileUri;
+                        if (!String.IsNullOrEmpty(tileUri)) imageNode.Attributes.GetNamedItem("src").NodeValue = tileUri;
                     }
                 }
 
@@ -121,9 +121,9 @@ namespace XboxMusic.TileUpdateTask
                 if (!String.IsNullOrEmpty(mediaItem.ArtistName))
                 {
                     XmlNodeList textList = tileDOM.GetElementsByTagName("text");
-                    foreach (IXmlNode textONode in textList)
+                    foreach (IXmlNode textNode in textList)
                     {
-                        textONode.InnerText = mediaItem.ArtistName;
+                        textNode.InnerText = mediaItem.ArtistName;
                     }
                 }
 
