@@ -23,15 +23,15 @@ namespace BrataLio.BaseUI
         private bool isBack;
         PhoneApplicationPage _page;
 
-        public static readonly DependencyProperty TemplateTypes1Property =
+        public static readonly DependencyProperty TemplateTypesProperty =
             DependencyProperty.Register("TemplateTypes",
                                             typeof(TemplateTypeCollection), typeof(ContentFrame),
                                             null);
 
         public TemplateTypeCollection TemplateTypes
         {
-            get { return (TemplateTypeCollection)GetValue(TemplateTypes1Property); }
-            set { SetValue(TemplateTypes1Property, value); }
+            get { return (TemplateTypeCollection)GetValue(TemplateTypesProperty); }
+            set { SetValue(TemplateTypesProperty, value); }
         }
 
         public void LoadContent(PhoneApplicationPage page, IResult result, bool isBack)
