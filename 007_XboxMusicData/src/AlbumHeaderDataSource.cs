@@ -63,7 +63,6 @@ namespace XboxMusic.Data
             Microsoft.Entertainment.Queries.IQueryResult queryResult = await query.GetGroupsAsync();
             string json = queryResult.Json;
             GroupDefinitionsResult groupsResult = EntPlatJsonParser.ParseGroups(json);
-            var groups = groupsResult.Groups;
             return groupsResult;
 
         }
@@ -82,14 +81,12 @@ namespace XboxMusic.Data
             query.PageSize = maxRows;
             
             IQueryResult queryResult = await query.ExecuteAsync();
-            
-            IQueryResult executeResult = queryResult;
 
             // Checked again after the await so a page that is no longer wanted is not parsed.
             cancel.ThrowIfCancellationRequested();
 
             // Here we are in task context. 
-            AlbumHeadersResult result = EntPlatJsonParser.ParseAlbumHeaders(executeResult.Json);
+            AlbumHeadersResult result = EntPlatJsonParser.ParseAlbumHeaders(queryResult.Json);
             // TotalCount comes from the parsed result, so the list size can change from page to
             // page.
             return new QueryDataSourceResult<AlbumHeader>(result.ResultSet, result.TotalCount);

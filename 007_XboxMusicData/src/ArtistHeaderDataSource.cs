@@ -77,13 +77,11 @@ namespace XboxMusic.Data
 
             IQueryResult queryResult = await query.ExecuteAsync();
 
-            IQueryResult executeResult = queryResult;
-
             // Checked after the await so a cancelled read skips the JSON parse.
             cancel.ThrowIfCancellationRequested();
 
             // Here we are in task context. 
-            ArtistHeadersResult result = EntPlatJsonParser.ParseArtistHeaders(executeResult.Json);
+            ArtistHeadersResult result = EntPlatJsonParser.ParseArtistHeaders(queryResult.Json);
             return new QueryDataSourceResult<ArtistHeader>(result.ResultSet, result.TotalCount);
         }
 

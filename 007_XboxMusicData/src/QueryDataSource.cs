@@ -127,15 +127,9 @@ namespace XboxMusic.Data
         {
             TQuery currentQuery = this.EnsureQuery();
 
-            try
-            {
-                QueryDataSourceResult<T> result = await ExecuteAsync(currentQuery, startAt, maxRows, cancel);
+            QueryDataSourceResult<T> result = await ExecuteAsync(currentQuery, startAt, maxRows, cancel);
 
-                return result;
-            }
-            finally
-            {
-            }
+            return result;
         }
 
         private void RaiseQueryChanged(IQueryChangedEventArgs queryChangedArgs)
