@@ -86,9 +86,7 @@ namespace XboxMusic.BackgroundTask
             this.syncWorker.LogEvent(string.Format("BackgroundTaskCanceled_{0}", reason.ToString()));
 
             // Call shutdown on the sync worker and wait for it to finish
-            Task shutdownTask = this.syncWorker.Shutdown();
-
-            await shutdownTask;
+            await this.syncWorker.Shutdown();
         }
 
         #endregion Methods

@@ -7,7 +7,6 @@ using Windows.ApplicationModel.Background;
 using Windows.Data.Xml.Dom;
 using Windows.Storage;
 using XboxMusic.ScheduledTask;
-using SyncWorker = XboxMusic.ScheduledTask.SyncWorker;
 
 namespace XboxMusic.AppUpdateTask
 {
