@@ -48,15 +48,15 @@ namespace BrataLio.ViewModel
         /// created request is cached only if it is not null and not cancelled, so a cancelled
         /// request is still returned but never reused.
         /// </summary>
-        public IServiceRequest GetService(ResultItem s)
+        public IServiceRequest GetService(ResultItem item)
         {
             IServiceRequest serviceRequest;
 
             // The lookup and the add take the lock separately, so two callers can both create a
             // request; only the first is cached and the second caller keeps its own uncached copy.
-            if (!TryGetServiceInternal(s.Id, out serviceRequest))
+            if (!TryGetServiceInternal(item.Id, out serviceRequest))
             {
-                serviceRequest = s.CreateServiceRequest();
+                serviceRequest = item.CreateServiceRequest();
                 if (serviceRequest != null && !serviceRequest.IsCancel)
                     TryAddServiceInternal(serviceRequest);
             }
